@@ -1,0 +1,7 @@
+namespace BriveVik.Model.Rest
+{
+    public class LoginTokenResponse
+    {
+        public string LoginToken { get; set; }
+    }
+}

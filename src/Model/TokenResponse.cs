@@ -1,0 +1,7 @@
+namespace BriveVik.Model
+{
+    public class TokenResponse
+    {
+        public string Token { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace BriveVik.Static
+{
+    public class UserSettings
+    {
+        public bool? StartTrackingOnStartUp { get; set; }
+    }
+}

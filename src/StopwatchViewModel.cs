@@ -176,9 +176,9 @@ namespace BriveVik.ViewModel
         {
             TimeSpan diff = DateTime.Now.Subtract(StartTime);
             // Only hours and minutes are shown, so the display changes once a minute although the
-            // timer fires every second. Days are dropped: an entry running 25h 3m shows "01:03". A
+            // timer fires every second. Whole hours are shown: an entry running 25h 3m shows "25:03". A
             // start time in the future shows "00:00".
-            CountUp = diff.TotalMinutes >= 0 ? $"{diff.Hours:D2}:{diff.Minutes:D2}" : "00:00";
+            CountUp = diff.TotalMinutes >= 0 ? $"{(int)diff.TotalHours:D2}:{diff.Minutes:D2}" : "00:00";
         }
 
         #endregion Timer
@@ -343,7 +343,7 @@ namespace BriveVik.ViewModel
                 else 
                 {
                     _activeTimeEntryResponse = null;
-                    SelectedCategory = _categories.FirstOrDefault();
+                    SelectedCategory = Categories.FirstOrDefault();
                     SelectedProject = projectList.FirstOrDefault();
                     Description = string.Empty;
                     CountUp = "00:00";

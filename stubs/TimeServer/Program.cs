@@ -1,5 +1,5 @@
-// Stand-in for the time-tracking web service that the client talks to: the server contract of the
-// README, in memory, with one user, two customers and three categories. Not the real service.
+// Stand-in for the time-tracking web service that the client talks to: it answers every call the
+// client makes, in memory, with one user, two customers and three categories. Not the real service.
 using System.Net;
 
 TimeServer.Build(args).Run();

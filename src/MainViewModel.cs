@@ -160,20 +160,28 @@ namespace BriveVik.ViewModel
 
             if (File.Exists(Configuration.UserCredetialPath))
             {
-                Credentials credentials = JsonConvert.DeserializeObject<Credentials>(File.ReadAllText(Configuration.UserCredetialPath));
-
-                credentials.Decrypt();
-
-                LoginData loginData = new LoginData
-                {
-                    Email = credentials.Email,
-                    Password = credentials.Password
-                };
+                LoginData loginData = null;
 
                 try
                 {
+                    Credentials credentials = JsonConvert.DeserializeObject<Credentials>(File.ReadAllText(Configuration.UserCredetialPath));
+
+                    credentials.Decrypt();
+
+                    loginData = new LoginData
+                    {
+                        Email = credentials.Email,
+                        Password = credentials.Password
+                    };
+
                     Token = (await WebRequest.PostDataAsync<LoginData, TokenResponse, ResponseException>(loginData, Configuration.URL + "auth", Configuration.Timeout, null)).Token;
                     CurrentPartialView = new StopwatchView();
+                }
+                catch (System.Exception) when (loginData == null)
+                {
+                    // A damaged credentials file, or one written for another user or machine, leads
+                    // to the login view like rejected credentials.
+                    CurrentPartialView = new LoginView();
                 }
                 catch (TaskCanceledException)
                 {

@@ -325,7 +325,7 @@ namespace BriveVik.ViewModel
                     // is selected.
                     CategoryResponse categories = _categories.Where(categorie => categorie.Id == (_activeTimeEntry.CategoryId ?? 0)).FirstOrDefault();
 
-                    if (!Categories.Contains(categories))
+                    if (categories != null && !Categories.Contains(categories))
                     {
                         Categories.Add(categories);
                     }
@@ -351,9 +351,9 @@ namespace BriveVik.ViewModel
                     IsTimerRunning = Timer.Enabled;
 
                     // Auto-start happens only on the first load after launch, because FirstStart
-                    // is cleared below. The recursive RunStopWatchActionAsync call reloads the
-                    // data again.
-                    if (Configuration.UserSettings.StartTrackingOnStartUp.GetValueOrDefault(false) && MainViewModel.FirstStart)
+                    // is cleared below, and only when a stoppable category is offered. The recursive
+                    // RunStopWatchActionAsync call reloads the data again.
+                    if (Configuration.UserSettings.StartTrackingOnStartUp.GetValueOrDefault(false) && MainViewModel.FirstStart && SelectedCategory != null)
                     {
                         TimeEntryRequest timeEntryRequest = new TimeEntryRequest
                         {

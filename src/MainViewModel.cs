@@ -62,7 +62,7 @@ namespace BriveVik.ViewModel
 
         #endregion Constructor
 
-        #region Mothods
+        #region Methods
 
         #region Commands
 

@@ -159,7 +159,7 @@ namespace BriveVik.ViewModel
         /// </summary>
         private readonly Timer Timer = new Timer { Interval = 1000, AutoReset = true, Enabled = false };
 
-        private ActiveTimeEntryResponse _activeTimeEntryResponse;
+        private ActiveTimeEntryResponse activeTimeEntryResponse;
 
         #endregion Variables
 
@@ -231,7 +231,7 @@ namespace BriveVik.ViewModel
                 CategoryId = SelectedCategory.Id ?? 0,
                 ProjectId = SelectedProject?.Id,
                 Description = Description,
-                TimeEntryId = _activeTimeEntryResponse.Id
+                TimeEntryId = activeTimeEntryResponse.Id
             };
 
             await RunStopWatchActionAsync(Configuration.URL + "update", Configuration.Timeout, timeEntryRequest, MainViewModel.Token);
@@ -295,14 +295,14 @@ namespace BriveVik.ViewModel
 
             try
             {
-                List<CustomerResponse> _customer = await WebRequest.GetListDataAsync<CustomerResponse, ResponseException>(Configuration.URL + "customer", Configuration.Timeout, MainViewModel.Token);
-                List<CategoryResponse> _categories = await WebRequest.GetListDataAsync<CategoryResponse, ResponseException>(Configuration.URL + "category", Configuration.Timeout, MainViewModel.Token);
-                ActiveTimeEntryResponse _activeTimeEntry = await WebRequest.GetDataAsync<ActiveTimeEntryResponse, ResponseException>(Configuration.URL + "activeTimeEntry", Configuration.Timeout, MainViewModel.Token);
+                List<CustomerResponse> customerList = await WebRequest.GetListDataAsync<CustomerResponse, ResponseException>(Configuration.URL + "customer", Configuration.Timeout, MainViewModel.Token);
+                List<CategoryResponse> categoryList = await WebRequest.GetListDataAsync<CategoryResponse, ResponseException>(Configuration.URL + "category", Configuration.Timeout, MainViewModel.Token);
+                ActiveTimeEntryResponse activeTimeEntry = await WebRequest.GetDataAsync<ActiveTimeEntryResponse, ResponseException>(Configuration.URL + "activeTimeEntry", Configuration.Timeout, MainViewModel.Token);
 
                 // Only stoppable categories are offered for a new entry.
-                Categories = new ObservableCollection<CategoryResponse>(_categories.Where(categories => categories.Stopable));
+                Categories = new ObservableCollection<CategoryResponse>(categoryList.Where(category => category.Stopable));
 
-                List<ProjectResponse> projectList = _customer.SelectMany(customer =>
+                List<ProjectResponse> projectList = customerList.SelectMany(customer =>
                 {
                     return customer.Projects.Select(project =>
                     {
@@ -318,23 +318,23 @@ namespace BriveVik.ViewModel
 
                 ErrorText = string.Empty;
 
-                if (_activeTimeEntry.Id != null)
+                if (activeTimeEntry.Id != null)
                 {
                     // The active entry may use a category that was filtered out as not stoppable.
                     // It is added back so the selection can show it. If no category matches, null
                     // is selected.
-                    CategoryResponse categories = _categories.Where(categorie => categorie.Id == (_activeTimeEntry.CategoryId ?? 0)).FirstOrDefault();
+                    CategoryResponse activeCategory = categoryList.Where(category => category.Id == (activeTimeEntry.CategoryId ?? 0)).FirstOrDefault();
 
-                    if (categories != null && !Categories.Contains(categories))
+                    if (activeCategory != null && !Categories.Contains(activeCategory))
                     {
-                        Categories.Add(categories);
+                        Categories.Add(activeCategory);
                     }
 
-                    SelectedCategory = categories;
-                    SelectedProject = projectList.FirstOrDefault(project => project.Id == (_activeTimeEntry.ProjectId ?? 0));
-                    Description = _activeTimeEntry.Description;
-                    StartTime = _activeTimeEntry.StartDateTime;
-                    _activeTimeEntryResponse = _activeTimeEntry;
+                    SelectedCategory = activeCategory;
+                    SelectedProject = projectList.FirstOrDefault(project => project.Id == (activeTimeEntry.ProjectId ?? 0));
+                    Description = activeTimeEntry.Description;
+                    StartTime = activeTimeEntry.StartDateTime;
+                    activeTimeEntryResponse = activeTimeEntry;
                     IsTimerRunning = true;
                     // The timer is only enabled after StartTime is set, so the first tick already
                     // counts from the server start.
@@ -342,7 +342,7 @@ namespace BriveVik.ViewModel
                 }
                 else 
                 {
-                    _activeTimeEntryResponse = null;
+                    activeTimeEntryResponse = null;
                     SelectedCategory = Categories.FirstOrDefault();
                     SelectedProject = projectList.FirstOrDefault();
                     Description = string.Empty;
